@@ -1,0 +1,5 @@
+namespace Seltera.Pegasus.Simulator.FsuipcInterface;
+
+public class FsuipcService : IFsuipcService
+{
+}

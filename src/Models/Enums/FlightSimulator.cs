@@ -1,0 +1,5 @@
+namespace Seltera.Pegasus.Models.Enums;
+
+public enum FlightSimulator
+{
+}

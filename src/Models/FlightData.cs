@@ -1,0 +1,5 @@
+namespace Seltera.Pegasus.Models;
+
+public class FlightData
+{
+}
