@@ -76,12 +76,13 @@ public class SimConnect : IDisposable
 
     public void ReceiveMessage()
     {
-        // A simulator that has quit sends its quit message once, and nothing after it.
+        // A simulator that has quit sends its quit message once; a receive after it fails.
+        if (quit) throw new COMException("The simulator has quit.");
         if (!File.Exists(path))
         {
             messages.Clear();
-            if (!quit) OnRecvQuit?.Invoke(this, new SIMCONNECT_RECV());
             quit = true;
+            OnRecvQuit?.Invoke(this, new SIMCONNECT_RECV());
             return;
         }
         while (messages.TryDequeue(out var raise)) raise();

@@ -41,7 +41,10 @@ public class SimConnectServiceTests : IDisposable
     public void StaysDisconnectedWithoutAWindowOrASimulator()
     {
         Connect(null).NotifyMessage();
+        var service = Connect(1);
         File.Delete(aircraft);
+        service.NotifyMessage();
+        service.NotifyMessage();
         Connect(1).NotifyMessage();
         Assert.Empty(messages);
     }

@@ -49,6 +49,8 @@ public class SimConnectService : ISimConnectService
     public void Connect()
     {
         if (WindowHandle is null) return;
+        // A connection that is already open is released before it is replaced.
+        Disconnect();
         try
         {
             // The simulator posts message 0x0402 to this window whenever data is waiting, and the
@@ -104,6 +106,7 @@ public class SimConnectService : ISimConnectService
     private void SimConnect_OnRecvQuit(SimConnect sender, SIMCONNECT_RECV data)
     {
         Console.WriteLine(data);
+        Disconnect();
     }
 
     private void SimConnect_OnRecvOpen(SimConnect sender, SIMCONNECT_RECV_OPEN data)
