@@ -1,4 +1,3 @@
-using Seltera.Pegasus.Simulator;
 using Microsoft.Extensions.DependencyInjection;
 using Seltera.Pegasus.Simulator.FsuipcInterface;
 using Seltera.Pegasus.Simulator.SimConnectInterface;
