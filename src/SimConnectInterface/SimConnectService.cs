@@ -55,7 +55,7 @@ public class SimConnectService : ISimConnectService
         {
             // The simulator posts message 0x0402 to this window whenever data is waiting, and the
             // window's owner then calls NotifyMessage.
-            simConnect = new SimConnect("Pegasus", WindowHandle.Value, (uint)WmUserSimConnect, null, 0);
+            simConnect = new SimConnect("Pegasus", WindowHandle.Value, WmUserSimConnect, null, 0);
 
             simConnect.OnRecvOpen += SimConnect_OnRecvOpen;
             simConnect.OnRecvQuit += SimConnect_OnRecvQuit;
