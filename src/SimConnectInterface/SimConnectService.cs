@@ -19,14 +19,14 @@ public class SimConnectService : ISimConnectService
 
     private enum DEFINITIONS
     {
-        Struct1 = 1
+        Aircraft = 1
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    struct Struct1
+    struct Aircraft
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-        public string title;
+        public string liveryName;
         public double latitude;
         public double longitude;
         public double altitude;
@@ -76,10 +76,10 @@ public class SimConnectService : ISimConnectService
 
     private void SimConnect_OnRecvSimobjectData(SimConnect sender, SIMCONNECT_RECV_SIMOBJECT_DATA data)
     {
-        // The cast works only because the request used the Struct1 definition registered when the
+        // The cast works only because the request used the Aircraft definition registered when the
         // connection opened.
-        Struct1 result = (Struct1)data.dwData[0];
-        MessageReceived?.Invoke(this, $"{data.dwRequestID}: {result.title} {result.altitude} {result.latitude} {result.longitude}");
+        Aircraft result = (Aircraft)data.dwData[0];
+        MessageReceived?.Invoke(this, $"{data.dwRequestID}: {result.liveryName} {result.altitude} {result.latitude} {result.longitude}");
     }
 
 
@@ -114,22 +114,22 @@ public class SimConnectService : ISimConnectService
         // The open notification can arrive after Disconnect has already cleared the connection.
         if (simConnect == null) return;
 
-        // The four fields must be added in the same order and types as the Struct1 layout: a
+        // The four fields must be added in the same order and types as the Aircraft layout: a
         // 256-character string, then three doubles.
-        simConnect.AddToDataDefinition(DEFINITIONS.Struct1, "Livery Name", null, SIMCONNECT_DATATYPE.STRING256, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-        simConnect.AddToDataDefinition(DEFINITIONS.Struct1, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-        simConnect.AddToDataDefinition(DEFINITIONS.Struct1, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
-        simConnect.AddToDataDefinition(DEFINITIONS.Struct1, "Plane Altitude", "feet", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+        simConnect.AddToDataDefinition(DEFINITIONS.Aircraft, "Livery Name", null, SIMCONNECT_DATATYPE.STRING256, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+        simConnect.AddToDataDefinition(DEFINITIONS.Aircraft, "Plane Latitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+        simConnect.AddToDataDefinition(DEFINITIONS.Aircraft, "Plane Longitude", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+        simConnect.AddToDataDefinition(DEFINITIONS.Aircraft, "Plane Altitude", "feet", SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
-        // Registering the struct lets the received data be cast to Struct1 rather than read as raw
+        // Registering the struct lets the received data be cast to Aircraft rather than read as raw
         // bytes.
-        simConnect.RegisterDataDefineStruct<Struct1>(DEFINITIONS.Struct1);
+        simConnect.RegisterDataDefineStruct<Aircraft>(DEFINITIONS.Aircraft);
 
         Console.WriteLine(data);
 
         // PERIOD.ONCE produces a single data reply for the user aircraft (object 0), tagged with
         // request ID 1.
-        simConnect.RequestDataOnSimObject(DEFINITIONS.Struct1, DEFINITIONS.Struct1, 0, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
+        simConnect.RequestDataOnSimObject(DEFINITIONS.Aircraft, DEFINITIONS.Aircraft, 0, SIMCONNECT_PERIOD.ONCE, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
     }
 
 
